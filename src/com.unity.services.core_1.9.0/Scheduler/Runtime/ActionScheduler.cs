@@ -107,8 +107,7 @@ namespace Unity.Services.Core.Scheduler.Internal
             // Will be set by the V-Container build
             if (CoreRegistry.Exists)
             {
-                var scheduler = CoreRegistry.Instance.GetServiceComponent<IActionScheduler>();
-                var actionScheduler = (ActionScheduler)scheduler;
+                var actionScheduler = (ActionScheduler)CoreRegistry.Instance.GetServiceComponent<IActionScheduler>();
                 actionScheduler.ExecuteExpiredActions();
             }
         }
