@@ -111,9 +111,9 @@ namespace Unity.Services.Core.Scheduler.Internal
             for (var i = 0; i < Count; ++i)
             {
                 var element = m_HeapArray[i];
-                if (element is ScheduledInvocation so && data is ScheduledInvocation)
+                if (element is ScheduledInvocation invocation && data is ScheduledInvocation removedInvocation)
                 {
-                    if (so.ActionId == (data as ScheduledInvocation)!.ActionId)
+                    if (invocation.ActionId == removedInvocation.ActionId)
                     {
                         RemoveAt(i);
                         break;
